@@ -1,0 +1,93 @@
+using System.Collections.Generic;
+using System.Windows.Forms;
+using BrightIdeasSoftware;
+
+namespace BookBrowser
+{
+    /// <summary>
+    /// List view adapter over Library.Books. The BookInfo binding follows the Books binding's
+    /// current row through the Books_BookInfo relation.
+    /// </summary>
+    public class ExplorerDocumentListView : IDocumentListView
+    {
+        ObjectListView m_listView;
+        Library m_library;
+        BindingSource booksBindingSource;
+        BindingSource bookInfoBindingSource;
+
+        public ExplorerDocumentListView(ObjectListView olv, Library l)
+        {
+            m_listView = olv;
+            m_library = l;
+            booksBindingSource = new BindingSource(m_library.Books, null);
+            bookInfoBindingSource = new BindingSource(booksBindingSource, "Books_BookInfo");
+        }
+
+        public List<Library.BooksRow> GetDisplayedRows()
+        {
+            List<Library.BooksRow> ret = new List<Library.BooksRow>();
+            // Enumerates the binding source, so the result reflects its current filter and sort.
+            foreach (object it in booksBindingSource)
+            {
+                System.Data.DataRowView drv = it as System.Data.DataRowView;
+                Library.BooksRow row = drv.Row as Library.BooksRow;
+                ret.Add(row);
+            }
+            return ret;
+        }
+
+        public List<Library.BooksRow> GetSelectedRows()
+        {
+            List<Library.BooksRow> ret = new List<Library.BooksRow>();
+            foreach (object it in m_listView.SelectedObjects)
+            {
+                Library.BooksRow row = it as Library.BooksRow;
+                ret.Add(row);
+            }
+            return ret;
+        }
+
+        /// <summary>
+        /// Returns null when nothing is selected or when the selection is a folder, so callers get
+        /// only file rows.
+        /// </summary>
+        public Library.BooksRow GetSelectedRow()
+        {
+            Library.BooksRow row = null;
+            if (m_listView.SelectedObject != null)
+            {
+                row = m_listView.SelectedObject as Library.BooksRow;
+                if (System.IO.Directory.Exists(row.Filename)) row = null;
+            }
+            return row;
+        }
+
+        /// <summary>
+        /// Clears the whole shared Library, not only the rows shown.
+        /// </summary>
+        public void Clear()
+        {
+            m_library.Clear();
+        }
+
+        public ListView GetListView()
+        {
+            return m_listView;
+        }
+
+        public Library GetLibrary()
+        {
+            return m_library;
+        }
+
+        public BindingSource GetBindingSource()
+        {
+            return booksBindingSource;
+        }
+
+        public BindingSource GetBindingSource2()
+        {
+            return bookInfoBindingSource;
+        }
+    }
+}
