@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Drawing;
 using System.Windows.Forms;
 using BrightIdeasSoftware;
 
@@ -21,6 +22,22 @@ namespace BookBrowser
             m_library = l;
             booksBindingSource = new BindingSource(m_library.Books, null);
             bookInfoBindingSource = new BindingSource(booksBindingSource, "Books_BookInfo");
+        }
+
+        /// <summary>
+        /// Adds the Title column, which carries the icon, and the Year column, which shows the last
+        /// access time; tiles are drawn by the renderer, tileWidth wide.
+        /// </summary>
+        public static void InitializeListView(ObjectListView olv, ImageList smallImageList, ImageList largeImageList, BaseRenderer renderer, int tileWidth)
+        {
+            OLVColumn title = new OLVColumn { Text = "Title", AspectName = "Title", Width = 300 };
+            OLVColumn year = new OLVColumn { Text = "Last Access", AspectName = "Year", Width = 120 };
+            olv.AllColumns.AddRange(new[] { title, year });
+            olv.Columns.AddRange(new ColumnHeader[] { title, year });
+            olv.SmallImageList = smallImageList;
+            olv.LargeImageList = largeImageList;
+            olv.ItemRenderer = renderer;
+            olv.TileSize = new Size(tileWidth, tileWidth * 2);
         }
 
         public List<Library.BooksRow> GetDisplayedRows()

@@ -20,7 +20,7 @@ namespace BookBrowser
     {
         private MainForm form;
         string m_path = "";
-        DbDocumentListView m_document;
+        ExplorerDocumentListView m_document;
         Library m_library = new Library();
         /// <summary>
         /// Holds the paths already scanned into m_library. A cached path is not read from disk
@@ -42,8 +42,8 @@ namespace BookBrowser
             InitializeComponent();
             form = f;
 
-            m_document = new DbDocumentListView(listViewFiles, m_library);
-            DbDocumentListView.InitializeListView(listViewFiles, 
+            m_document = new ExplorerDocumentListView(listViewFiles, m_library);
+            ExplorerDocumentListView.InitializeListView(listViewFiles, 
                 null,null, MainForm.CreateBookRenderer(m_library), f.appSettings.TileWidth);
 
             InitializeListView();
