@@ -22,6 +22,13 @@ namespace BookBrowser
             m_library = l;
             booksBindingSource = new BindingSource(m_library.Books, null);
             bookInfoBindingSource = new BindingSource(booksBindingSource, "Books_BookInfo");
+            // Mono's BindingSource reads a related list only when it is initialised; doing so at
+            // each move of the current row makes the BookInfo binding follow it.
+            booksBindingSource.CurrentChanged += (sender, e) =>
+            {
+                ((System.ComponentModel.ISupportInitialize)bookInfoBindingSource).BeginInit();
+                ((System.ComponentModel.ISupportInitialize)bookInfoBindingSource).EndInit();
+            };
         }
 
         /// <summary>
@@ -58,7 +65,7 @@ namespace BookBrowser
             List<Library.BooksRow> ret = new List<Library.BooksRow>();
             foreach (object it in m_listView.SelectedObjects)
             {
-                Library.BooksRow row = it as Library.BooksRow;
+                Library.BooksRow row = ((System.Data.DataRowView)it).Row as Library.BooksRow;
                 ret.Add(row);
             }
             return ret;
@@ -73,7 +80,7 @@ namespace BookBrowser
             Library.BooksRow row = null;
             if (m_listView.SelectedObject != null)
             {
-                row = m_listView.SelectedObject as Library.BooksRow;
+                row = ((System.Data.DataRowView)m_listView.SelectedObject).Row as Library.BooksRow;
                 if (System.IO.Directory.Exists(row.Filename)) row = null;
             }
             return row;

@@ -24,7 +24,7 @@ namespace BookBrowser
         Library m_library = new Library();
         /// <summary>
         /// Holds the paths already scanned into m_library. A cached path is not read from disk
-        /// again until F5 clears this.
+        /// again until F5 clears this, unless it is read as a saved location, which tags its rows.
         /// </summary>
         Dictionary<string, bool> m_cache = new Dictionary<string, bool>();
         private ContextMenuStrip tagMenuStrip;
@@ -47,6 +47,7 @@ namespace BookBrowser
                 null,null, MainForm.CreateBookRenderer(m_library), f.appSettings.TileWidth);
 
             InitializeListView();
+            listViewFiles.DataSource = m_document.GetBindingSource();
             MainForm.HookSplitterWindow(splitContainer1);
 
             AllowDrop = true;
@@ -63,7 +64,7 @@ namespace BookBrowser
                 if (System.IO.Directory.Exists(row.Filename))
                 {
                     PopulateListFromPath(row.Filename, false);
-                    GotoPath(m_path);
+                    GotoPath(row.Filename);
                 }
                 else
                 {
@@ -76,13 +77,13 @@ namespace BookBrowser
             // coalesces fast selection changes.
             listViewFiles.SelectionChanged += (sender, e) => {
                 ObjectListView list = sender as ObjectListView;
-                DataRow row = list.GetSelectedObject() as DataRow;
+                DataRowView row = list.GetSelectedObject() as DataRowView;
 
                 if (row != null)
                 {
                     // Moves the binding source's current row to the selected row, so views bound
                     // through it follow the list.
-                    m_document.GetBindingSource().CurrencyManager.Position = row.Table.Rows.IndexOf(row);
+                    m_document.GetBindingSource().CurrencyManager.Position = m_document.GetBindingSource().IndexOf(row);
                 }
 
                 m_timer.Stop();
@@ -118,7 +119,7 @@ namespace BookBrowser
                     if (d.Parent != null)
                     {
                         PopulateListFromPath(d.Parent.FullName, false);
-                        GotoPath(m_path);
+                        GotoPath(d.Parent.FullName);
                     }
                 }
             };
@@ -334,7 +335,7 @@ namespace BookBrowser
 
             foreach (string path in paths)
             {
-                if (!m_cache.ContainsKey(path))
+                if (savedPath || !m_cache.ContainsKey(path))
                 {
                     // The path is marked before reading, so a folder that does not exist is also
                     // cached and is not retried.

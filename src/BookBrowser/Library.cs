@@ -19,7 +19,7 @@ namespace BookBrowser
             DataSetName = "Library";
             Tables.Add(Books);
             Tables.Add(BookInfo);
-            Relations.Add("Books_BookInfo", Books.Columns["Filename"], BookInfo.Columns["Filename"]);
+            Relations.Add(new DataRelation("Books_BookInfo", Books.Columns["Filename"], BookInfo.Columns["Filename"], false));
         }
 
         /// <summary>
