@@ -186,7 +186,8 @@ namespace BrightIdeasSoftware
         /// <summary>
         /// Makes an item a model: its text from each column, its image from the first column's
         /// ImageGetter, its group from the sort column's group key when ShowGroups is on, then the
-        /// RowFormatter. The sort keeps the models' order among equal values.
+        /// RowFormatter. The sort keeps the models' order among equal values, and the models that
+        /// were selected stay selected.
         /// </summary>
         protected void BuildList()
         {
@@ -196,6 +197,7 @@ namespace BrightIdeasSoftware
             if (m_sortColumn != null)
                 models = m_sortOrder == SortOrder.Descending ? models.OrderByDescending(m_sortColumn.GetValue) : models.OrderBy(m_sortColumn.GetValue);
             bool grouped = ShowGroups && m_sortColumn != null && m_sortColumn.GroupKeyGetter != null;
+            IList selected = SelectedObjects;
 
             m_building = true;
             BeginUpdate();
@@ -225,6 +227,7 @@ namespace BrightIdeasSoftware
                 if (RowFormatter != null)
                     RowFormatter(item);
                 Items.Add(item);
+                item.Selected = selected.Contains(model);
             }
             EndUpdate();
             m_building = false;

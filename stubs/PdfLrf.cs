@@ -40,7 +40,8 @@ namespace BookBrowser
         // Pages are numbered from 1 in the arguments and the output. A render's matrix scales,
         // rotates and then moves the page so that its top left corner is pixel (0, 0).
         const string Script = @"
-var args = scriptArgs, doc = new Document(args[1]);
+// This MuJS turns a string with a leading minus into NaN, so such numbers are read by hand.
+var args = scriptArgs.map(function (s) { return s[0] == '-' ? -s.slice(1) : s; }), doc = new Document(args[1]);
 function apply(m, p) { return [p[0] * m[0] + p[1] * m[2] + m[4], p[0] * m[1] + p[1] * m[3] + m[5]]; }
 function invert(m) {
   var d = m[0] * m[3] - m[1] * m[2];

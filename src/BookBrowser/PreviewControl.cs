@@ -142,13 +142,13 @@ namespace BookBrowser
 				m_presentationMode = PDFViewCtrl.PagePresentationMode.e_single_page;
 				SetNumPages();
 				SetScrollValueFromPage(old_page);
-				_pdfview.SetPagePresentation(m_presentationMode);
+				_pdfview?.SetPagePresentation(m_presentationMode);
 			};
 
 			singleCont.Click += delegate (object sender, EventArgs e)
 			{
 				m_presentationMode = PDFViewCtrl.PagePresentationMode.e_single_continuous;
-				_pdfview.SetPagePresentation(m_presentationMode);
+				_pdfview?.SetPagePresentation(m_presentationMode);
 			};
 
 			facing.Click += delegate (object sender, EventArgs e)
@@ -157,7 +157,7 @@ namespace BookBrowser
 				m_presentationMode = PDFViewCtrl.PagePresentationMode.e_facing;
 				SetNumPages();
 				SetScrollValueFromPage(old_page);
-				_pdfview.SetPagePresentation(m_presentationMode);
+				_pdfview?.SetPagePresentation(m_presentationMode);
 			};
 
 			facingCont.Click += delegate (object sender, EventArgs e)
@@ -165,7 +165,7 @@ namespace BookBrowser
 				m_presentationMode = PDFViewCtrl.PagePresentationMode.e_facing_continuous;
 				m_displayParams.m_panx = 0;
 				m_displayParams.m_pany = 0;
-				_pdfview.SetPagePresentation(m_presentationMode);
+				_pdfview?.SetPagePresentation(m_presentationMode);
 			};
 
 			// close the renderer when hidden
@@ -453,9 +453,8 @@ namespace BookBrowser
 
 		private void ZoomOut()
 		{
-			// Zoom stops shrinking once it is below 0.1, so float rounding can leave a value near
-			// zero.
-			m_displayParams.m_zoom = (m_displayParams.m_zoom >= 0.1f ? m_displayParams.m_zoom - 0.1f : m_displayParams.m_zoom);
+			// Zoom moves in steps of 0.1 and stops at 0.1.
+			m_displayParams.m_zoom = Math.Max(0.1f, m_displayParams.m_zoom - 0.1f);
 			RefreshPreview();
 		}
 
@@ -495,6 +494,7 @@ namespace BookBrowser
 						break;
 					// IDM_ZOOM_FITPAGE
 					case Keys.W:
+						m_displayParams.m_zoomstyle = ZoomStyle.kFitPage;
 						m_displayParams.m_zoom = 1.0f;
 						RefreshPreview();
 						break;
@@ -688,10 +688,10 @@ namespace BookBrowser
 		private int GetPageFromScrollValue()
 		{
 			int page = vScrollBar1.Value;
-			// In facing mode a scroll value stands for a pair, so value 3 reads back as page 6,
-			// the right page of the pair.
+			// In facing mode a scroll value stands for a pair, so value 3 reads back as page 5,
+			// the left page of the pair.
 			if (m_presentationMode == PDFViewCtrl.PagePresentationMode.e_facing)
-				page *= 2;
+				page = 2 * page - 1;
 
 			return page;
 		}
@@ -713,7 +713,7 @@ namespace BookBrowser
 			int numpages = form.pdflrf.grab_numpages(m_lastfilename);
 			int page = GetPageFromScrollValue();
 			if (m_presentationMode == PDFViewCtrl.PagePresentationMode.e_facing)
-				numpages /= 2;
+				numpages = (numpages + 1) / 2;
 
 			// A negative count means the renderer failed to open the file; the scroll bar is held
 			// at one page so Value stays in range.
@@ -1067,7 +1067,7 @@ namespace BookBrowser
 			{
 				if (m_history[m_historyIter - 1].page == p && m_history[m_historyIter - 1].filename == f)
 					return false;
-				m_history.RemoveRange(m_historyIter - 1, hist);
+				m_history.RemoveRange(m_historyIter, hist - 1);
 			}
 			// A page equal to the last entry is not added again, so refreshes at the same page
 			// leave the history unchanged.
