@@ -298,7 +298,7 @@ if (args[0] == 'open') {
                 process.WaitForExit();
                 if (process.ExitCode == 0)
                     return output;
-                m_error = error.Result.Split('\n').FirstOrDefault(line => line.StartsWith("Error: ")) ?? error.Result.Trim();
+                m_error = error.Result.Split('\n').Where(line => line.StartsWith("Error: ")).Select(line => line.Substring(7)).FirstOrDefault() ?? error.Result.Trim();
                 return null;
             }
         }

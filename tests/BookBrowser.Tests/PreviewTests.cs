@@ -401,7 +401,8 @@ namespace BookBrowser.Tests
                 PictureBox box = Ui.Get<PictureBox>(preview, "previewBox");
                 preview.SetFileToPreview(file, 1);
                 Assert.True(Ui.Pump(() => box.Image == box.ErrorImage));
-                Assert.Contains("Error: Error: ", Log(form));
+                Assert.Contains("Error: " + form.pdflrf.get_error_string(), Log(form));
+                Assert.NotEmpty(form.pdflrf.get_error_string());
             });
         }
 
