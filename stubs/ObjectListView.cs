@@ -216,8 +216,9 @@ namespace BrightIdeasSoftware
                         item.SubItems.Add(text);
                 }
                 OLVColumn first = Columns.Count > 0 ? Columns[0] as OLVColumn : null;
-                if (first != null && first.ImageGetter != null && first.ImageGetter(model) is int)
-                    item.ImageIndex = (int)first.ImageGetter(model);
+                object image = first != null && first.ImageGetter != null ? first.ImageGetter(model) : null;
+                if (image is int)
+                    item.ImageIndex = (int)image;
                 if (grouped)
                 {
                     object key = m_sortColumn.GroupKeyGetter(model);

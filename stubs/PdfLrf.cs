@@ -141,7 +141,7 @@ if (args[0] == 'open') {
         {
             m_queue = m_queue.ContinueWith(previous =>
             {
-                int last = tasktype == TaskType.kPage2 ? Math.Min(page + 1, Math.Max(page, grab_numpages(filename))) : page;
+                int last = tasktype == TaskType.kPage2 && page < grab_numpages(filename) ? page + 1 : page;
                 for (int p = page; p <= last; p++)
                 {
                     Stopwatch watch = Stopwatch.StartNew();
