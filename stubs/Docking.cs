@@ -106,7 +106,6 @@ namespace WeifenLuo.WinFormsUI.Docking
 
         internal DockWindow(DockPanel dockPanel, DockState dockState)
         {
-            DockState = dockState;
             m_tabs.Dock = DockStyle.Fill;
             Controls.Add(m_tabs);
             Visible = false;
@@ -126,8 +125,6 @@ namespace WeifenLuo.WinFormsUI.Docking
             }
             dockPanel.Controls.Add(this);
         }
-
-        public DockState DockState { get; private set; }
 
         internal void Add(DockContent content)
         {
