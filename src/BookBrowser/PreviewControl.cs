@@ -141,13 +141,18 @@ namespace BookBrowser
 				int old_page = GetPageFromScrollValue();
 				m_presentationMode = PDFViewCtrl.PagePresentationMode.e_single_page;
 				SetNumPages();
+				m_prevDisplayRect = Rectangle.Empty;
 				SetScrollValueFromPage(old_page);
 				_pdfview?.SetPagePresentation(m_presentationMode);
 			};
 
 			singleCont.Click += delegate (object sender, EventArgs e)
 			{
+				int old_page = GetPageFromScrollValue();
 				m_presentationMode = PDFViewCtrl.PagePresentationMode.e_single_continuous;
+				SetNumPages();
+				m_prevDisplayRect = Rectangle.Empty;
+				SetScrollValueFromPage(old_page);
 				_pdfview?.SetPagePresentation(m_presentationMode);
 			};
 
@@ -156,15 +161,20 @@ namespace BookBrowser
 				int old_page = GetPageFromScrollValue();
 				m_presentationMode = PDFViewCtrl.PagePresentationMode.e_facing;
 				SetNumPages();
+				m_prevDisplayRect = Rectangle.Empty;
 				SetScrollValueFromPage(old_page);
 				_pdfview?.SetPagePresentation(m_presentationMode);
 			};
 
 			facingCont.Click += delegate (object sender, EventArgs e)
 			{
+				int old_page = GetPageFromScrollValue();
 				m_presentationMode = PDFViewCtrl.PagePresentationMode.e_facing_continuous;
 				m_displayParams.m_panx = 0;
 				m_displayParams.m_pany = 0;
+				SetNumPages();
+				m_prevDisplayRect = Rectangle.Empty;
+				SetScrollValueFromPage(old_page);
 				_pdfview?.SetPagePresentation(m_presentationMode);
 			};
 
@@ -861,7 +871,9 @@ namespace BookBrowser
 				return;
 
 			// AddHistory returns true only for a file and page pair not seen at the current
-			// history position; in that case the page is always rendered.
+			// history position; in that case the page is always rendered. Otherwise the page is
+			// rendered when the picture box or the display parameters changed; an empty
+			// m_prevDisplayRect (a history move, a new presentation mode) counts as a change.
 			if (AddHistory(m_lastfilename, vScrollBar1.Value, true))
 			{
 				// first time encounter page
@@ -869,9 +881,9 @@ namespace BookBrowser
 			else
 			{
 				// same as adding history
-				if (m_prevDisplayRect != DisplayRectangle)
+				if (m_prevDisplayRect != previewBox.DisplayRectangle)
 				{
-					m_prevDisplayRect = DisplayRectangle;
+					m_prevDisplayRect = previewBox.DisplayRectangle;
 				}
 				else if (!m_prevDisplayParams.SameAs(m_displayParams))
 				{
@@ -1090,6 +1102,7 @@ namespace BookBrowser
 			if (m_historyIter > 1)
 			{
 				--m_historyIter;
+				m_prevDisplayRect = Rectangle.Empty;
 				// History moves are recorded even when hidden, but the page is loaded only while
 				// the control is visible.
 				if (Visible)
@@ -1104,6 +1117,7 @@ namespace BookBrowser
 			if (m_historyIter < m_history.Count)
 			{
 				++m_historyIter;
+				m_prevDisplayRect = Rectangle.Empty;
 				if (Visible)
 					SetFileToPreview(m_history[m_historyIter - 1].filename, m_history[m_historyIter - 1].page);
 				previousPage.Enabled = true;

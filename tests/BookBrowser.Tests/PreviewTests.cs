@@ -1,7 +1,9 @@
 using System;
 using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using WeifenLuo.WinFormsUI.Docking;
 using Xunit;
@@ -27,14 +29,34 @@ namespace BookBrowser.Tests
         }
 
         /// <summary>
-        /// Does the action and waits for the page it renders.
+        /// Does the action and waits for the pages it renders.
         /// </summary>
         static void Rendered(PreviewControl preview, Action action)
         {
             Ui.Set(preview, "pageImage", null);
             action();
-            Assert.True(Ui.Pump(() => Ui.Get<Bitmap>(preview, "pageImage") != null), "no page rendered");
+            PdfLrf renderer = Ui.Get<MainForm>(preview, "form").pdflrf;
+            Assert.True(Ui.Pump(() => Ui.Get<Bitmap>(preview, "pageImage") != null && Ui.Get<Task>(renderer, "m_queue").IsCompleted), "no page rendered");
             Ui.Pump(60);
+        }
+
+        /// <summary>
+        /// The page image the renderer handed back last, as PNG data.
+        /// </summary>
+        static string Drawn(PreviewControl preview)
+        {
+            using (MemoryStream png = new MemoryStream())
+            {
+                Ui.Get<Bitmap>(preview, "pageImage").Save(png, ImageFormat.Png);
+                return Convert.ToBase64String(png.ToArray());
+            }
+        }
+
+        static void AssertFits(PreviewControl preview, int parts)
+        {
+            Bitmap page = Ui.Get<Bitmap>(preview, "pageImage");
+            Size box = Ui.Get<PictureBox>(preview, "previewBox").Size;
+            Assert.True(page.Width * parts <= box.Width && page.Height <= box.Height && (page.Width * parts >= box.Width - parts || page.Height >= box.Height - 1), page.Size + " in " + box);
         }
 
         static int Page(PreviewControl preview)
@@ -89,7 +111,12 @@ namespace BookBrowser.Tests
                 TreeView toc = Ui.Get<TreeView>(preview, "tocTreeView");
                 Assert.Equal(new[] { "Chapter One & Intro", "Chapter Two" }, toc.Nodes.Cast<TreeNode>().Select(n => n.Text));
                 Assert.Equal("Section 2.1", toc.Nodes[1].Nodes[0].Text);
-                Click(preview, "hideToC");
+                int wide = Ui.Get<PictureBox>(preview, "previewBox").Width;
+                Rendered(preview, () => Click(preview, "hideToC"));
+                Assert.True(Ui.Get<PictureBox>(preview, "previewBox").Width < wide);
+                AssertFits(preview, 1);
+                Rendered(preview, () => Click(preview, "hideToC"));
+                AssertFits(preview, 1);
                 Rendered(preview, () => toc.SelectedNode = toc.Nodes[1].Nodes[0]);
                 Assert.Equal(5, Page(preview));
                 Assert.Null(Ui.Get<object>(preview, "_pdfview"));
@@ -101,19 +128,31 @@ namespace BookBrowser.Tests
         {
             WithSample((form, preview, file) =>
             {
-                preview.SetPage(2);
-                preview.SetPage(3);
-                Click(preview, "previousPage");
-                Click(preview, "previousPage");
+                string first = Drawn(preview);
+                Rendered(preview, () => preview.SetPage(2));
+                string second = Drawn(preview);
+                Rendered(preview, () => preview.SetPage(3));
+                Rendered(preview, () => Click(preview, "previousPage"));
+                Rendered(preview, () => Click(preview, "previousPage"));
                 Assert.Equal(1, Page(preview));
-                Click(preview, "nextPage");
+                Assert.Equal(first, Drawn(preview));
+                Rendered(preview, () => Click(preview, "nextPage"));
                 Assert.Equal(2, Page(preview));
 
-                preview.SetPage(5);
-                Click(preview, "previousPage");
-                Assert.Equal(2, Page(preview));
-                Click(preview, "nextPage");
+                Rendered(preview, () => preview.SetPage(5));
+                string fifth = Drawn(preview);
+                Rendered(preview, () => Click(preview, "previousPage"));
+                Assert.Equal(second, Drawn(preview));
+                Rendered(preview, () => Click(preview, "nextPage"));
                 Assert.Equal(5, Page(preview));
+                Assert.Equal(fifth, Drawn(preview));
+
+                string other = Path.Combine(Path.GetDirectoryName(file), "other.pdf");
+                File.Copy(file, other);
+                Rendered(preview, () => preview.SetFileToPreview(other, 3));
+                Rendered(preview, () => Click(preview, "previousPage"));
+                Assert.Equal("sample.pdf", preview.TabText);
+                Assert.Equal(fifth, Drawn(preview));
             });
         }
 
@@ -154,18 +193,32 @@ namespace BookBrowser.Tests
         }
 
         [Fact]
-        public void FacingReachesTheLastPageOfAnOddCountAndSingleKeepsTheLeftPage()
+        public void FacingDrawsPairsToTheLastPageOfAnOddCountAndTheOtherModesKeepThePage()
         {
             WithSample((form, preview, file) =>
             {
-                Click(preview, "singleCont");
-                Click(preview, "facingCont");
-                Click(preview, "facing");
-                Assert.Equal(3, Ui.Get<VScrollBar>(preview, "vScrollBar1").Maximum);
+                string first = Drawn(preview);
                 Rendered(preview, () => Key(preview, Keys.End));
-                Click(preview, "single");
-                Assert.Equal(5, Page(preview));
-                Assert.Equal(5, Ui.Get<VScrollBar>(preview, "vScrollBar1").Maximum);
+                string last = Drawn(preview);
+                Rendered(preview, () => Key(preview, Keys.Home));
+                // A new style, then the first change of the display parameters: both render.
+                Rendered(preview, () => Click(preview, "fitWidth"));
+                Rendered(preview, () => Click(preview, "fitPage"));
+                Rendered(preview, () => Click(preview, "facing"));
+                Assert.Equal(3, Ui.Get<VScrollBar>(preview, "vScrollBar1").Maximum);
+                AssertFits(preview, 2);
+                Rendered(preview, () => Click(preview, "single"));
+                Assert.Equal(first, Drawn(preview));
+
+                foreach (string mode in new[] { "single", "singleCont", "facingCont" })
+                {
+                    Rendered(preview, () => Click(preview, "facing"));
+                    Key(preview, Keys.End);
+                    Rendered(preview, () => Click(preview, mode));
+                    Assert.Equal(5, Page(preview));
+                    Assert.Equal(5, Ui.Get<VScrollBar>(preview, "vScrollBar1").Maximum);
+                    Assert.Equal(last, Drawn(preview));
+                }
             });
         }
 
@@ -323,8 +376,12 @@ namespace BookBrowser.Tests
                 Assert.Equal(-90, Param(preview, "m_rotate"));
                 Menu(preview, "Toggle", "Toggle Toolbar");
                 Assert.False(Ui.Get<ToolStrip>(preview, "toolStrip1").Visible);
+                // The bar is hidden; the render for the wider box shows it again.
+                VScrollBar bar = Ui.Get<VScrollBar>(preview, "vScrollBar1");
+                bool hidden = false;
+                bar.VisibleChanged += (sender, e) => hidden |= !bar.Visible;
                 Menu(preview, "Toggle", "Toggle Scrollbars");
-                Assert.False(Ui.Get<VScrollBar>(preview, "vScrollBar1").Visible);
+                Assert.True(hidden);
                 Menu(preview, "Toggle", "Toggle Zoom");
                 Assert.Equal(DockState.Document, preview.DockState);
             });
