@@ -54,7 +54,21 @@ function matrix(page, scale, rotate) {
   m[5] -= Math.floor(Math.min.apply(null, corners.map(function (p) { return p[1]; })));
   return m;
 }
-function allText(page) { return page.toStructuredText().copy([-1e9, -1e9], [1e9, 1e9]); }
+// The page's lines, one a line, of the characters whose boxes lie inside the rectangle r (all
+// of them without r).
+function text(page, r) {
+  var lines = [], line;
+  page.toStructuredText().walk({
+    beginLine: function () { line = ''; },
+    onChar: function (c, origin, font, size, q) {
+      var xs = [q[0], q[2], q[4], q[6]], ys = [q[1], q[3], q[5], q[7]];
+      if (!r || (Math.min.apply(null, xs) >= r[0] && Math.min.apply(null, ys) >= r[1] && Math.max.apply(null, xs) <= r[2] && Math.max.apply(null, ys) <= r[3]))
+        line += c;
+    },
+    endLine: function () { if (line) lines.push(line); }
+  });
+  return lines.join('\n');
+}
 function outline(items, level) {
   items.forEach(function (o) {
     print(level + '\t' + (o.uri ? doc.resolveLink(o.uri).page + 1 : 0) + '\t' + o.title);
@@ -74,10 +88,11 @@ if (args[0] == 'open') {
   page.toPixmap(matrix(page, scale, rotate), DeviceRGB, false).saveAsPNG(args[7]);
   print(scale);
 } else if (args[0] == 'text') {
-  for (var i = +args[2]; i <= +args[3]; i++) print(allText(doc.loadPage(i - 1)));
+  for (var i = +args[2]; i <= +args[3]; i++) print(text(doc.loadPage(i - 1)));
 } else if (args[0] == 'select') {
   var page = doc.loadPage(args[2] - 1), m = invert(matrix(page, +args[3], +args[4]));
-  print(page.toStructuredText().copy(apply(m, [+args[5], +args[6]]), apply(m, [+args[7], +args[8]])));
+  var a = apply(m, [+args[5], +args[6]]), b = apply(m, [+args[7], +args[8]]);
+  print(text(page, [Math.min(a[0], b[0]), Math.min(a[1], b[1]), Math.max(a[0], b[0]), Math.max(a[1], b[1])]));
 } else if (args[0] == 'search') {
   for (var i = 0; i < doc.countPages(); i++) {
     var page = doc.loadPage(i), m = matrix(page, +args[2], +args[3]);
@@ -178,7 +193,8 @@ if (args[0] == 'open') {
         }
 
         /// <summary>
-        /// The text between two points given in pixels of the page's last render.
+        /// The text inside the rectangle between two points given in pixels of the page's last
+        /// render, a line of output for each line of the page.
         /// </summary>
         public string grab_text_selection(string filename, int page, int x0, int y0, int x1, int y1)
         {
@@ -197,14 +213,19 @@ if (args[0] == 'open') {
         }
 
         /// <summary>
-        /// The match after, or before, the last one found.
+        /// The match after, or before, the last one found; a step that finds nothing keeps the
+        /// last one.
         /// </summary>
         public bool find_next(string filename, string text, bool forward, out SearchResult result)
         {
             List<SearchResult> matches = Search(filename, text);
+            int last = m_findIndex;
             if (m_findIndex >= 0)
                 m_findIndex += forward ? 1 : -1;
-            return GetMatch(matches, out result);
+            if (GetMatch(matches, out result))
+                return true;
+            m_findIndex = last;
+            return false;
         }
 
         bool GetMatch(List<SearchResult> matches, out SearchResult result)

@@ -167,6 +167,8 @@ namespace BookBrowser.Tests
                 Assert.Equal(3, Ui.Get<SearchResult>(preview, "m_searchResult").page);
                 Click(preview, "findForward");
                 Assert.Equal(5, Page(preview));
+                Click(preview, "findForward");
+                Assert.Equal(5, Page(preview));
                 Click(preview, "findBack");
                 Assert.Equal(3, Page(preview));
             });
@@ -368,7 +370,7 @@ namespace BookBrowser.Tests
                 Menu(preview, "Add Bookmark");
                 Assert.Equal("Page 3!3\n", row.GetBookInfoRows()[0].Bookmarks);
                 Menu(preview, "Dump Text");
-                Assert.Contains("Page 3 Charlie needle", Log(form));
+                Assert.Contains("Page 3 Charlie needle\nCharlie second line", Log(form));
 
                 Menu(preview, "Zoom", "Fit Height");
                 Assert.Equal(ZoomStyle.kFitHeight, Param(preview, "m_zoomstyle"));
@@ -422,10 +424,11 @@ namespace BookBrowser.Tests
                 MouseEventArgs left = new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0);
                 Cursor.Position = origin;
                 Ui.Call(box, "OnMouseDown", left);
-                Cursor.Position = origin + new Size(page.Width, page.Height / 6);
+                // 220 of the page's 612 points wide: past "Page 1 Alpha" and "Alpha second".
+                Cursor.Position = origin + new Size(page.Width * 220 / 612, page.Height / 4);
                 Ui.Call(box, "OnMouseMove", left);
                 Ui.Call(box, "OnMouseUp", left);
-                Assert.Contains("Page 1 Alpha start", Log(form));
+                Assert.Contains("\nPage 1 Alpha\nAlpha second\n", Log(form));
             });
         }
 
