@@ -54,8 +54,8 @@ function matrix(page, scale, rotate) {
   m[5] -= Math.floor(Math.min.apply(null, corners.map(function (p) { return p[1]; })));
   return m;
 }
-// The page's lines, one a line, of the characters whose boxes lie inside the rectangle r (all
-// of them without r).
+// The page's text, a line of output for each of its lines; with a rectangle r, only the
+// characters whose boxes lie inside it.
 function text(page, r) {
   var lines = [], line;
   page.toStructuredText().walk({
