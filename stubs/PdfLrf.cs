@@ -55,14 +55,14 @@ function matrix(page, scale, rotate) {
   return m;
 }
 // The page's text, a line of output for each of its lines; with a rectangle r, only the
-// characters whose boxes lie inside it.
+// characters whose boxes have their middle inside it.
 function text(page, r) {
   var lines = [], line;
   page.toStructuredText().walk({
     beginLine: function () { line = ''; },
     onChar: function (c, origin, font, size, q) {
-      var xs = [q[0], q[2], q[4], q[6]], ys = [q[1], q[3], q[5], q[7]];
-      if (!r || (Math.min.apply(null, xs) >= r[0] && Math.min.apply(null, ys) >= r[1] && Math.max.apply(null, xs) <= r[2] && Math.max.apply(null, ys) <= r[3]))
+      var x = (q[0] + q[2] + q[4] + q[6]) / 4, y = (q[1] + q[3] + q[5] + q[7]) / 4;
+      if (!r || (x >= r[0] && y >= r[1] && x <= r[2] && y <= r[3]))
         line += c;
     },
     endLine: function () { if (line) lines.push(line); }

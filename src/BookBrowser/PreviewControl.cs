@@ -391,10 +391,10 @@ namespace BookBrowser
 				// The image is centred in the box, so the offset of an image smaller than the box
 				// is added before turning the selection into image pixels.
 				Point p = previewBox.PointToScreen(previewBox.Location);
-				if (previewBox.Image.Height < previewBox.Height)
-					p.Y += (previewBox.Height - previewBox.Image.Height) / 2;
-				if (previewBox.Image.Width < previewBox.Width)
-					p.X += (previewBox.Width - previewBox.Image.Width) / 2;
+				if (pageImage.Height < previewBox.Height)
+					p.Y += (previewBox.Height - pageImage.Height) / 2;
+				if (pageImage.Width < previewBox.Width)
+					p.X += (previewBox.Width - pageImage.Width) / 2;
 
 				Rectangle r = new Rectangle(m_sel.Location, m_sel.Size);
 				// Dragging up or left gives a negative size; the rectangle is normalised so Left

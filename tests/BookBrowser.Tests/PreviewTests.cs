@@ -422,10 +422,12 @@ namespace BookBrowser.Tests
                 Bitmap page = Ui.Get<Bitmap>(preview, "pageImage");
                 Point origin = box.PointToScreen(new Point((box.Width - page.Width) / 2, (box.Height - page.Height) / 2));
                 MouseEventArgs left = new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0);
-                Cursor.Position = origin;
+                // In points of the 612 x 792 page: close around the letters of "Page 1 Alpha" and
+                // "Alpha second", from above the first line's capitals to below the second's
+                // baseline, inside the characters' boxes (66 to 99 and 126 to 159 high).
+                Cursor.Position = origin + new Size(page.Width * 68 / 612, page.Height * 72 / 792);
                 Ui.Call(box, "OnMouseDown", left);
-                // 220 of the page's 612 points wide: past "Page 1 Alpha" and "Alpha second".
-                Cursor.Position = origin + new Size(page.Width * 220 / 612, page.Height / 4);
+                Cursor.Position = origin + new Size(page.Width * 215 / 612, page.Height * 154 / 792);
                 Ui.Call(box, "OnMouseMove", left);
                 Ui.Call(box, "OnMouseUp", left);
                 Assert.Contains("\nPage 1 Alpha\nAlpha second\n", Log(form));
