@@ -132,6 +132,7 @@ namespace BookBrowser
 			{
 				m_hideToc = !m_hideToc;
 				MainForm.ToggleSplitter(splitContainer1, m_hideToc);
+				m_prevDisplayRect = Rectangle.Empty;
 			};
 
 			single.Click += delegate (object sender, EventArgs e)
@@ -343,6 +344,7 @@ namespace BookBrowser
 			{
 				m_hideToc = !m_hideToc;
 				MainForm.ToggleSplitter(splitContainer1, m_hideToc);
+				m_prevDisplayRect = Rectangle.Empty;
 			});
 
 			webBrowser1.DocumentCompleted += delegate (object sender, WebBrowserDocumentCompletedEventArgs e)
@@ -872,8 +874,9 @@ namespace BookBrowser
 
 			// AddHistory returns true only for a file and page pair not seen at the current
 			// history position; in that case the page is always rendered. Otherwise the page is
-			// rendered when the picture box or the display parameters changed; an empty
-			// m_prevDisplayRect (a history move, a new presentation mode) counts as a change.
+			// rendered when the control's display rectangle or the display parameters changed; an
+			// empty m_prevDisplayRect (a history move, a new presentation mode, a ToC toggle)
+			// counts as a change.
 			if (AddHistory(m_lastfilename, vScrollBar1.Value, true))
 			{
 				// first time encounter page
@@ -881,9 +884,9 @@ namespace BookBrowser
 			else
 			{
 				// same as adding history
-				if (m_prevDisplayRect != previewBox.DisplayRectangle)
+				if (m_prevDisplayRect != DisplayRectangle)
 				{
-					m_prevDisplayRect = previewBox.DisplayRectangle;
+					m_prevDisplayRect = DisplayRectangle;
 				}
 				else if (!m_prevDisplayParams.SameAs(m_displayParams))
 				{

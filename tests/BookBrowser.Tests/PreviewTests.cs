@@ -378,12 +378,10 @@ namespace BookBrowser.Tests
                 Assert.Equal(-90, Param(preview, "m_rotate"));
                 Menu(preview, "Toggle", "Toggle Toolbar");
                 Assert.False(Ui.Get<ToolStrip>(preview, "toolStrip1").Visible);
-                // The bar is hidden; the render for the wider box shows it again.
-                VScrollBar bar = Ui.Get<VScrollBar>(preview, "vScrollBar1");
-                bool hidden = false;
-                bar.VisibleChanged += (sender, e) => hidden |= !bar.Visible;
                 Menu(preview, "Toggle", "Toggle Scrollbars");
-                Assert.True(hidden);
+                Assert.True(Ui.Pump(() => Ui.Get<Action>(preview, "m_callback") == null && Ui.Get<Task>(form.pdflrf, "m_queue").IsCompleted));
+                Ui.Pump(100);
+                Assert.False(Ui.Get<VScrollBar>(preview, "vScrollBar1").Visible);
                 Menu(preview, "Toggle", "Toggle Zoom");
                 Assert.Equal(DockState.Document, preview.DockState);
             });
