@@ -106,11 +106,18 @@ namespace BookBrowser
 
             listViewFiles.KeyUp += (sender, e) =>
             {
+                // Before a folder is browsed there is no path to read again or go up from.
+                if (m_path.Length == 0)
+                    return;
                 if (e.KeyCode == Keys.F5)
                 {
-                    // Clears the cache so the folder below is read from disk again.
+                    // Clears the cache so the folder below, or the saved locations, are read from
+                    // disk again.
                     m_cache.Clear();
-                    PopulateListFromPath(m_path, false);
+                    if (m_path == "saved:")
+                        PopulateListFromPath(GetSavedLocations(), true);
+                    else
+                        PopulateListFromPath(m_path, false);
                 }
                 if (e.KeyCode == Keys.Back)
                 {
@@ -331,7 +338,7 @@ namespace BookBrowser
         {
             listViewFiles.Freeze();
             m_library.Books.BeginLoadData();
-            m_library.BookInfo.EndLoadData();
+            m_library.BookInfo.BeginLoadData();
 
             foreach (string path in paths)
             {

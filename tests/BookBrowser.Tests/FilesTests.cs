@@ -86,6 +86,8 @@ namespace BookBrowser.Tests
             Ui.WithApp(form =>
             {
                 FileExplorerControl files = Files(form);
+                Key(files, Keys.Back);
+                Key(files, Keys.F5);
                 Browse(files, folder);
                 Select(files, "inner");
                 Ui.Call(files.listViewFiles, "OnItemActivate", System.EventArgs.Empty);
@@ -160,6 +162,8 @@ namespace BookBrowser.Tests
 
                 Browse(files, Path.GetDirectoryName(folder));
                 tree.SelectedNode = savedRoot;
+                Assert.Equal(new[] { "saved.pdf" }, Shown(files));
+                Key(files, Keys.F5);
                 Assert.Equal(new[] { "saved.pdf" }, Shown(files));
 
                 tree.SelectedNode = savedRoot.Nodes[0];
