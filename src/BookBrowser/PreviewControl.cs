@@ -275,7 +275,8 @@ namespace BookBrowser
 
 			cm.Items.Add("Add Bookmark", null, delegate (object sender, EventArgs e)
 			{
-				Reader.BooksRow m_row = form.GetSelectedDoc().GetSelectedRow();
+				// The bookmark goes to the file shown, which need not be the selected row.
+				Reader.BooksRow m_row = form.GetSelectedDoc().GetLibrary().AddFile(m_lastfilename);
 				Reader.BookInfoRow m_info = m_row.GetBookInfoRows()[0];
 				// The bookmark text is "Page n!n", with the scroll value used for both parts.
 				string bookmark = string.Format("Page {0}!{0}", vScrollBar1.Value, vScrollBar1.Value);
@@ -724,7 +725,7 @@ namespace BookBrowser
 		{
 			int numpages = form.pdflrf.grab_numpages(m_lastfilename);
 			int page = GetPageFromScrollValue();
-			if (m_presentationMode == PDFViewCtrl.PagePresentationMode.e_facing)
+			if (m_presentationMode == PDFViewCtrl.PagePresentationMode.e_facing && numpages > 0)
 				numpages = (numpages + 1) / 2;
 
 			// A negative count means the renderer failed to open the file; the scroll bar is held

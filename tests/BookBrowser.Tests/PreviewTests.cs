@@ -371,6 +371,10 @@ namespace BookBrowser.Tests
                 Assert.Equal("Page 3!3\n", row.GetBookInfoRows()[0].Bookmarks);
                 Menu(preview, "Dump Text");
                 Assert.Contains("Page 3 Charlie needle\nCharlie second line", Log(form));
+                files.listViewFiles.SelectedItems.Clear();
+                Key(preview, Keys.Next);
+                Menu(preview, "Add Bookmark");
+                Assert.Equal("Page 3!3\nPage 4!4\n", row.GetBookInfoRows()[0].Bookmarks);
 
                 Menu(preview, "Zoom", "Fit Height");
                 Assert.Equal(ZoomStyle.kFitHeight, Param(preview, "m_zoomstyle"));
@@ -463,6 +467,8 @@ namespace BookBrowser.Tests
                 Assert.True(Ui.Pump(() => box.Image == box.ErrorImage));
                 Assert.Contains("Error: " + form.pdflrf.get_error_string(), Log(form));
                 Assert.NotEmpty(form.pdflrf.get_error_string());
+                Click(preview, "facing");
+                Assert.Equal(1, Ui.Get<VScrollBar>(preview, "vScrollBar1").Maximum);
             });
         }
 
