@@ -394,9 +394,9 @@ namespace BookBrowser
 				// The image is centred in the box, so the offset of an image smaller than the box
 				// is added before turning the selection into image pixels.
 				Point p = previewBox.PointToScreen(previewBox.Location);
-				if (pageImage.Height < previewBox.Height)
+				if (pageImage != null && pageImage.Height < previewBox.Height)
 					p.Y += (previewBox.Height - pageImage.Height) / 2;
-				if (pageImage.Width < previewBox.Width)
+				if (pageImage != null && pageImage.Width < previewBox.Width)
 					p.X += (previewBox.Width - pageImage.Width) / 2;
 
 				Rectangle r = new Rectangle(m_sel.Location, m_sel.Size);

@@ -469,6 +469,11 @@ namespace BookBrowser.Tests
                 Assert.NotEmpty(form.pdflrf.get_error_string());
                 Click(preview, "facing");
                 Assert.Equal(1, Ui.Get<VScrollBar>(preview, "vScrollBar1").Maximum);
+                // A click on a page that did not render selects nothing.
+                MouseEventArgs left = new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0);
+                Cursor.Position = box.PointToScreen(new Point(9, 9));
+                Ui.Call(box, "OnMouseDown", left);
+                Ui.Call(box, "OnMouseUp", left);
             });
         }
 
