@@ -4,8 +4,6 @@ using System.Windows.Forms;
 using System.Collections.Generic;
 using System.Web;
 
-using Reader = BookBrowser.Library;
-
 namespace BookBrowser
 {
 	public class PreviewControl : ToolWindow
@@ -259,8 +257,8 @@ namespace BookBrowser
 
 			cm.Items.Add("Grab Thumbnail", null, delegate (object sender, EventArgs e)
 			{
-				Reader.BooksRow m_row = form.GetSelectedDoc().GetLibrary().AddFile(m_lastfilename);
-				form.UpdateImage(m_row, previewBox.Image);
+				Library.BooksRow row = form.GetSelectedDoc().GetLibrary().AddFile(m_lastfilename);
+				form.UpdateImage(row, previewBox.Image);
 			});
 
 			cm.Items.Add("Save Image", null, delegate (object sender, EventArgs e)
@@ -276,11 +274,11 @@ namespace BookBrowser
 			cm.Items.Add("Add Bookmark", null, delegate (object sender, EventArgs e)
 			{
 				// The bookmark goes to the file shown, which need not be the selected row.
-				Reader.BooksRow m_row = form.GetSelectedDoc().GetLibrary().AddFile(m_lastfilename);
-				Reader.BookInfoRow m_info = m_row.GetBookInfoRows()[0];
+				Library.BooksRow row = form.GetSelectedDoc().GetLibrary().AddFile(m_lastfilename);
+				Library.BookInfoRow info = row.GetBookInfoRows()[0];
 				// The bookmark text is "Page n!n", with the scroll value used for both parts.
-				string bookmark = string.Format("Page {0}!{0}", vScrollBar1.Value, vScrollBar1.Value);
-				m_info.Bookmarks = Reader.AddTag(m_info.Bookmarks, bookmark);
+				string bookmark = string.Format("Page {0}!{0}", vScrollBar1.Value);
+				info.Bookmarks = Library.AddTag(info.Bookmarks, bookmark);
 			});
 
 			cm.Items.Add("Dump Text", null, delegate (object sender, EventArgs e)
@@ -1016,10 +1014,10 @@ namespace BookBrowser
 
 		void grabThumbButton_Click(object sender, EventArgs e)
 		{
-			Reader.BooksRow m_row = form.GetSelectedDoc().GetSelectedRow();
+			Library.BooksRow row = form.GetSelectedDoc().GetSelectedRow();
 
-			if (m_row != null)
-				form.UpdateImage(m_row, previewBox.Image);
+			if (row != null)
+				form.UpdateImage(row, previewBox.Image);
 		}
 
 		void findText_KeyDown(object sender, KeyEventArgs e)
