@@ -744,10 +744,9 @@ namespace BookBrowser
 		public void SetFileToPreview(string filename, int page)
 		{
 			// HACK, find a way around this. Visibility events not captured for floating windows.
-			Rectangle r = DisplayRectangle;
 			// A floating window can be laid out with zero size while hidden; loading then would
 			// build the ToC and history for a control that cannot render.
-			if (r.Width == 0 || DisplayRectangle.Height == 0)
+			if (DisplayRectangle.Width == 0 || DisplayRectangle.Height == 0)
 				return;
 
 			if (m_lastfilename != filename)
@@ -834,22 +833,21 @@ namespace BookBrowser
 
 				int copyWidth = pageImage.Width < previewBox.Width ? pageImage.Width : previewBox.Width;
 				int copyHeight = pageImage.Height < previewBox.Height ? pageImage.Height : previewBox.Height;
-				// Despite the names, destRows is the horizontal offset and destCols the vertical
-				// offset that centre a smaller page in the box.
-				int destRows = (previewBox.Width - copyWidth) / 2;
-				int destCols = (previewBox.Height - copyHeight) / 2;
+				// The offsets that centre a smaller page in the box.
+				int destX = (previewBox.Width - copyWidth) / 2;
+				int destY = (previewBox.Height - copyHeight) / 2;
 
 				if (m_presentationMode == PDFViewCtrl.PagePresentationMode.e_facing)
 				{
 					// In facing mode an odd page is drawn at the left gap and an even page starts
 					// at the middle of the box.
 					int gap = (previewBox.Width - 2 * pageImage.Width) / 2;
-					destRows = (odd ? gap : previewBox.Width / 2);
+					destX = (odd ? gap : previewBox.Width / 2);
 				}
 
 				Rectangle src = new Rectangle(m_displayParams.m_panx, m_displayParams.m_pany, copyWidth, copyHeight);
 				Graphics g = Graphics.FromImage(saveImage);
-				g.DrawImage(pageImage, destRows, destCols, src, GraphicsUnit.Pixel);
+				g.DrawImage(pageImage, destX, destY, src, GraphicsUnit.Pixel);
 
 				// Highlight search result
 				if (m_searchResult.IsValid())
