@@ -1072,14 +1072,13 @@ namespace BookBrowser
 		private bool AddHistory(string f, int p, bool l)
 		{
 			// follows IE behavior
-			int hist = m_history.Count - m_historyIter + 1;
 			// When the user has gone back and then visits a new page, the forward entries are
 			// dropped, unless the page is the current entry itself.
 			if (m_history.Count > m_historyIter)
 			{
 				if (m_history[m_historyIter - 1].page == p && m_history[m_historyIter - 1].filename == f)
 					return false;
-				m_history.RemoveRange(m_historyIter, hist - 1);
+				m_history.RemoveRange(m_historyIter, m_history.Count - m_historyIter);
 			}
 			// A page equal to the last entry is not added again, so refreshes at the same page
 			// leave the history unchanged.
@@ -1541,11 +1540,7 @@ namespace BookBrowser
 	    private struct DisplayParams
 		{
 			public float m_zoom { get; set; }
-			public int m_rotate
-
-			{
-				get; set;
-			}
+			public int m_rotate { get; set; }
 			public int m_panx { get; set; }
 			public int m_pany { get; set; }
 			public ZoomStyle m_zoomstyle { get; set; }
