@@ -488,12 +488,12 @@ namespace BookBrowser
         private void LoadRootNodes()
         {
             m_shDesktop = new ShellItem();
-            TreeNode nodeDestop = new TreeNode();
-            nodeDestop.Text = m_shDesktop.DisplayName;
-            nodeDestop.ImageIndex = m_shDesktop.IconIndex;
-            nodeDestop.SelectedImageIndex = m_shDesktop.IconIndex;
-            nodeDestop.Tag = m_shDesktop;
-            nodeDestop.Name = m_shDesktop.Path;
+            TreeNode nodeDesktop = new TreeNode();
+            nodeDesktop.Text = m_shDesktop.DisplayName;
+            nodeDesktop.ImageIndex = m_shDesktop.IconIndex;
+            nodeDesktop.SelectedImageIndex = m_shDesktop.IconIndex;
+            nodeDesktop.Tag = m_shDesktop;
+            nodeDesktop.Name = m_shDesktop.Path;
 
             ArrayList items = m_shDesktop.GetSubFolders();
 
@@ -509,15 +509,15 @@ namespace BookBrowser
                 {
                     newNode.Nodes.Add("PH");
                 }
-                nodeDestop.Nodes.Add(newNode);
+                nodeDesktop.Nodes.Add(newNode);
             }
 
             treeWnd.Nodes.Clear();
-            treeWnd.Nodes.Add(nodeDestop);
-            nodeDestop.Expand();
+            treeWnd.Nodes.Add(nodeDesktop);
+            nodeDesktop.Expand();
             // Expanding each top-level child raises BeforeExpand and loads its subfolders, so
             // SelectPath can find the next level down.
-            foreach (TreeNode tn in nodeDestop.Nodes)
+            foreach (TreeNode tn in nodeDesktop.Nodes)
             {
                 tn.Expand();
                 tn.Collapse();
@@ -531,7 +531,7 @@ namespace BookBrowser
         //this method handles the load and selection of paths in the tree
         public TreeNode SelectPath(string path, bool expand)
         {
-            DirectoryInfo d = new DirectoryInfo(path) as DirectoryInfo;
+            DirectoryInfo d = new DirectoryInfo(path);
             List<string> pieces = new List<string>();
             while(d != null)
             {
